@@ -9,6 +9,141 @@ namespace ShippingDocumentsPro.Forms;
 
 public partial class MainForm : Form
 {
+    private readonly ListView recentList = new() { Dock = DockStyle.Fill, View = View.Details, FullRowSelect = true, MultiSelect = false, HideSelection = false, BorderStyle = BorderStyle.None, Font = new Font("Segoe UI", 9.75f) };
+
+    /// <summary>
+    /// The Welcome screen: shipment actions on top, Recent Shipments below, Tools and Help in the
+    /// menu.
+    /// </summary>
+    public MainForm()
+    {
+        Text = "Shipping Documents Pro";
+        Width = 1100; Height = 720; MinimumSize = new Size(900, 600);
+        StartPosition = FormStartPosition.CenterScreen;
+        AutoScaleMode = AutoScaleMode.Dpi;
+        Font = new Font("Segoe UI", 9.5f); BackColor = Color.FromArgb(248, 251, 255);
+        if (LoadAppIcon() is { } icon) Icon = icon;
+
+        var menu = new MenuStrip();
+        var tools = new ToolStripMenuItem("Tools");
+        tools.DropDownItems.Add("Saved Customers / Parties", null, (_, _) => { using var form = new MasterDataForm(true); form.ShowDialog(this); });
+        tools.DropDownItems.Add("Saved Products", null, (_, _) => { using var form = new MasterDataForm(false); form.ShowDialog(this); });
+        var help = new ToolStripMenuItem("Help");
+        help.DropDownItems.Add("How This Works", null, (_, _) => { using var form = new HowThisWorksForm(); form.ShowDialog(this); });
+        help.DropDownItems.Add(new ToolStripSeparator());
+        help.DropDownItems.Add("About Shipping Documents Pro", null, (_, _) => { using var form = new AboutForm(); form.ShowDialog(this); });
+        help.DropDownItems.Add("Register Software", null, (_, _) => { using var form = new RegistrationForm(); form.ShowDialog(this); });
+        menu.Items.AddRange(new ToolStripItem[] { tools, help });
+        Ui.ApplyAppMenuStyle(menu);
+        MainMenuStrip = menu;
+
+        var header = new Panel { Dock = DockStyle.Top, Height = 100, Padding = new Padding(32, 20, 32, 12), BackColor = Color.White };
+        header.Controls.Add(new Label { Text = "Welcome to Shipping Documents Pro", Dock = DockStyle.Top, Height = 40, Font = new Font("Segoe UI Semibold", 21f, FontStyle.Bold), ForeColor = Color.FromArgb(18, 61, 98) });
+        header.Controls.Add(new Label { Text = "Create or open a shipment file, then prepare every document it needs from one place.", Dock = DockStyle.Bottom, Height = 26, Font = new Font("Segoe UI", 10f), ForeColor = Color.FromArgb(84, 100, 116) });
+
+        var actions = new FlowLayoutPanel { Dock = DockStyle.Top, Height = 74, Padding = new Padding(32, 16, 32, 14), FlowDirection = FlowDirection.LeftToRight, WrapContents = false, BackColor = Color.FromArgb(248, 251, 255) };
+        actions.Controls.Add(ActionButton("New Shipment", (_, _) => NewShipment(), 150, true));
+        actions.Controls.Add(ActionButton("Open Shipment", (_, _) => OpenSelected(), 150));
+        actions.Controls.Add(ActionButton("Sample Shipment", (_, _) => OpenEditor(TestDataFactory.CreateCompleteSample()), 172));
+        actions.Controls.Add(ActionButton("Duplicate", (_, _) => DuplicateSelected(), 120));
+        actions.Controls.Add(ActionButton("Delete", (_, _) => DeleteSelected(), 110));
+
+        var listHost = new Panel { Dock = DockStyle.Fill, Padding = new Padding(32, 4, 32, 28), BackColor = Color.FromArgb(248, 251, 255) };
+        var listCard = new Panel { Dock = DockStyle.Fill, Padding = new Padding(1), BackColor = Color.White };
+        listCard.Paint += (_, e) => { using var pen = new Pen(Color.FromArgb(214, 226, 238)); e.Graphics.DrawRectangle(pen, 0, 0, listCard.Width - 1, listCard.Height - 1); };
+        var listTitle = new Label { Text = "Recent Shipments", Dock = DockStyle.Top, Height = 40, Padding = new Padding(14, 10, 0, 0), Font = new Font("Segoe UI Semibold", 12f, FontStyle.Bold), ForeColor = Color.FromArgb(20, 54, 84) };
+        recentList.Columns.Add("Shipment", 260);
+        recentList.Columns.Add("Consignee", 280);
+        recentList.Columns.Add("Destination", 180);
+        recentList.Columns.Add("Last Changed", 180);
+        recentList.DoubleClick += (_, _) => OpenSelected();
+        listCard.Controls.Add(recentList); listCard.Controls.Add(listTitle);
+        listHost.Controls.Add(listCard);
+
+        // The Fill list goes first so the docked bars and the menu, added after, claim their edges.
+        Controls.Add(listHost); Controls.Add(actions); Controls.Add(header); Controls.Add(menu);
+        RefreshShipments();
+    }
+
+    private void RefreshShipments()
+    {
+        recentList.Items.Clear();
+        foreach (var shipment in JsonStore.LoadShipments())
+            recentList.Items.Add(new ListViewItem(new[] { shipment.DisplayName, shipment.Consignee.DisplayName, shipment.CountryOfDestination, shipment.ModifiedAt.ToString("g") }) { Tag = shipment });
+    }
+
+    private Shipment? SelectedShipment()
+    {
+        if (recentList.SelectedItems.Count > 0 && recentList.SelectedItems[0].Tag is Shipment shipment) return shipment;
+        MessageBox.Show("Select a shipment first.", "Shipping Documents Pro");
+        return null;
+    }
+
+    private void NewShipment()
+    {
+        var settings = JsonStore.LoadMasterData().Settings;
+        OpenEditor(new Shipment { ShipmentNumber = $"SHP-{DateTime.Now:yyyyMMdd-HHmm}", Currency = settings.DefaultCurrency, WeightUnit = settings.DefaultWeightUnit, Exporter = settings.DefaultExporter.Clone() });
+    }
+
+    private void OpenSelected()
+    {
+        if (SelectedShipment() is { } shipment) OpenEditor(shipment);
+    }
+
+    private void DuplicateSelected()
+    {
+        if (SelectedShipment() is not { } shipment) return;
+        using var form = new DuplicateShipmentForm(shipment.DisplayName);
+        if (form.ShowDialog(this) != DialogResult.OK) return;
+        OpenEditor(form.SelectedMode switch
+        {
+            DuplicateShipmentMode.CustomerAndItems => shipment.CloneCustomerAndItemsAsNew(),
+            DuplicateShipmentMode.CustomerOnly => shipment.CloneCustomerOnlyAsNew(),
+            _ => shipment.CloneAsNew()
+        });
+    }
+
+    private void DeleteSelected()
+    {
+        if (SelectedShipment() is not { } shipment) return;
+        if (MessageBox.Show($"Delete {shipment.DisplayName}? This cannot be undone.", "Delete Shipment", MessageBoxButtons.YesNo, MessageBoxIcon.Warning) != DialogResult.Yes) return;
+        JsonStore.DeleteShipment(shipment);
+        RefreshShipments();
+    }
+
+    /// <summary>
+    /// The editor hands back the read Shipment on OK, and the window saves it; the list is
+    /// refreshed however the editor closed.
+    /// </summary>
+    private void OpenEditor(Shipment shipment)
+    {
+        using (var editor = new ShipmentEditorForm(shipment))
+        {
+            if (editor.ShowDialog(this) == DialogResult.OK) JsonStore.SaveShipment(editor.Shipment);
+        }
+        RefreshShipments();
+    }
+
+    /// <summary>
+    /// Clips the button to a rounded rectangle of the given corner radius, rebuilt on every resize.
+    /// </summary>
+    private static void ApplyRoundedButton(Button button, int radius)
+    {
+        void Round()
+        {
+            var diameter = radius * 2;
+            using var path = new GraphicsPath();
+            path.AddArc(0, 0, diameter, diameter, 180, 90);
+            path.AddArc(button.Width - diameter, 0, diameter, diameter, 270, 90);
+            path.AddArc(button.Width - diameter, button.Height - diameter, diameter, diameter, 0, 90);
+            path.AddArc(0, button.Height - diameter, diameter, diameter, 90, 90);
+            path.CloseFigure();
+            button.Region = new Region(path);
+        }
+        Round();
+        button.Resize += (_, _) => Round();
+    }
+
     /// <summary>
     /// Probes the build output folder, the startup folder, the working directory and finally a bare
     /// icon beside the executable, returning the first file that exists; null means no icon was
