@@ -213,6 +213,7 @@ public partial class ShipmentEditorForm : Form
         var selectAll = Ui.Button("Select All", (_, __) => SetReviewChecks(true), 90); StyleEditorButton(selectAll, false); buttons.Controls.Add(selectAll);
         var clearAll = Ui.Button("Clear All", (_, __) => SetReviewChecks(false), 90); StyleEditorButton(clearAll, false); buttons.Controls.Add(clearAll);
         var fixMissing = Ui.Button("Fix Missing", (_, __) => FixMissingSelected(), 112); StyleEditorButton(fixMissing, false); buttons.Controls.Add(fixMissing);
+        var openForm = Ui.Button("Open Form", (_, __) => GoToReviewSelected(), 104); StyleEditorButton(openForm, false); buttons.Controls.Add(openForm);
         var preview = Ui.Button("Preview Selected", (_, __) => PreviewReviewSelected(), 132); StyleEditorButton(preview, false); buttons.Controls.Add(preview);
         var printSelected = Ui.Button("Print Selected", (_, __) => PrintReviewSelected(), 116); StyleEditorButton(printSelected, false); buttons.Controls.Add(printSelected);
         var createPdf = Ui.Button("Create PDF Package", (_, __) => GenerateSelected(), 158); StyleEditorButton(createPdf, true); buttons.Controls.Add(createPdf);

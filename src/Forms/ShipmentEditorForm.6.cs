@@ -57,7 +57,6 @@ public partial class ShipmentEditorForm : Form
     private void ConfigureItemsGrid()
     {
         itemsGrid.Dock = DockStyle.Fill; itemsGrid.AllowUserToAddRows = true;
-        itemsGrid.AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.DisplayedCells;
         // Totals are recomputed on every cell change and row removal, including changes made in
         // code by TryFillSavedProduct.
         itemsGrid.CellValueChanged += (_, _) => UpdateTotals();
@@ -70,6 +69,7 @@ public partial class ShipmentEditorForm : Form
         itemsGrid.Columns.Add(new DataGridViewCheckBoxColumn { Name = "FtaQualified", HeaderText = "FTA Qualifies", Width = 85 });
         foreach (var (name, header) in new[] { ("ProductCode", "Product Code"), ("Description", "Description"), ("HSCode", "HS Code"), ("ScheduleB", "Schedule B / HTS"), ("CountryOfOrigin", "Origin"), ("Quantity", "Qty"), ("Unit", "Unit"), ("UnitPrice", "Unit Price"), ("GrossWeight", "Gross Wt"), ("NetWeight", "Net Wt"), ("PackageCount", "Pkgs"), ("PackageType", "Package Type"), ("MarksNumbers", "Marks / Numbers"), ("OriginCriterion", "Origin Criterion") }) itemsGrid.Columns.Add(name, header);
         itemsGrid.Columns["Description"]!.Width = 250;
+        itemsGrid.AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.DisplayedCells;
     }
 
     private void ItemsGrid_EditingControlShowing(object? sender, DataGridViewEditingControlShowingEventArgs e)
