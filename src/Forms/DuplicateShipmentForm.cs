@@ -58,8 +58,8 @@ public sealed class DuplicateShipmentForm : Form
     }
 
     /// <summary>
-    /// Each radio sits in its own card panel, so WinForms does not group them automatically; they
-    /// still act as one group only if the checked state is kept exclusive elsewhere.
+    /// Each radio sits in its own card panel, so WinForms does not group them automatically; checking
+    /// one unchecks the radios in the other cards, so they act as one group.
     /// </summary>
     private static void AddChoice(FlowLayoutPanel host, RadioButton radio, string description)
     {
@@ -69,6 +69,7 @@ public sealed class DuplicateShipmentForm : Form
         // Indented to x 34 so the description lines up under the radio text rather than the radio
         // circle.
         var label = new Label { Text = description, Location = new Point(34, 34), Width = 490, Height = 34, ForeColor = Color.FromArgb(84, 100, 116) };
+        radio.CheckedChanged += (_, _) => { if (radio.Checked) foreach (var other in host.Controls.Cast<Control>().SelectMany(c => c.Controls.OfType<RadioButton>()).Where(r => r != radio)) other.Checked = false; };
         card.Controls.Add(radio);
         card.Controls.Add(label);
         host.Controls.Add(card);
