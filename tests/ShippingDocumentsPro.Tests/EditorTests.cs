@@ -59,4 +59,59 @@ public class EditorTests
 
         Assert.Empty(JsonStore.LoadShipments());
     }
+
+    [Fact]
+    public void DuplicateFormReportsTheOneChosenMode()
+    {
+        using var form = new DuplicateShipmentForm("S-1");
+        var radios = All(form).OfType<RadioButton>().ToList();
+
+        radios[1].Checked = true;
+        Assert.Equal(DuplicateShipmentMode.CustomerAndItems, form.SelectedMode);
+        radios[2].Checked = true;
+        Assert.Equal(DuplicateShipmentMode.CustomerOnly, form.SelectedMode);
+        Assert.Single(radios, r => r.Checked);
+    }
+
+    [Fact]
+    public void TypingASavedCodeOrCompanyFillsTheRowAndTheParty()
+    {
+        TestData.FreshDataFolder();
+        var data = new MasterData();
+        data.Products.Add(new Product { ProductCode = "P-1", Description = "Saved pump", HSCode = "8413.91", UnitPrice = 12.5m });
+        data.Parties.Add(new Party { CompanyName = "Saved Buyer", City = "Lyon" });
+        JsonStore.SaveMasterData(data);
+
+        using (var editor = new ShipmentEditorForm(new Shipment { ShipmentNumber = "S-1" }))
+        {
+            editor.Show();
+            var grid = All(editor).OfType<DataGridView>().First(g => g.Columns.Contains("ProductCode"));
+            grid.CurrentCell = grid.Rows[grid.Rows.Add()].Cells["ProductCode"];
+            grid.BeginEdit(true);
+            grid.EditingControl.Text = "p-1";
+            grid.EndEdit();
+            var company = All(editor).OfType<PartyEditorControl>().Last().Controls.Cast<Control>().SelectMany(All).OfType<TextBox>().First();
+            company.Text = "saved buyer";
+            company.Focus();
+            SendKeys.SendWait("{ENTER}");
+            Application.DoEvents();
+            editor.Close();
+        }
+
+        var saved = Assert.Single(JsonStore.LoadShipments());
+        var item = Assert.Single(saved.Items);
+        Assert.Equal(("P-1", "Saved pump", 12.5m, 1m), (item.ProductCode, item.Description, item.UnitPrice, item.Quantity));
+        Assert.Equal("Lyon", saved.Consignee.City);
+    }
+
+    [Fact]
+    public void AboutShowsTheEvaluationState()
+    {
+        TestData.FreshDataFolder();
+        RegistrationStore.TryUseOutput(out _);
+
+        using var about = new AboutForm();
+
+        Assert.Contains(All(about).OfType<Label>(), l => l.Text.Contains("Evaluation — 4 print/PDF uses remaining"));
+    }
 }
