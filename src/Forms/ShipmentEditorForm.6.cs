@@ -63,8 +63,8 @@ public partial class ShipmentEditorForm : Form
         itemsGrid.RowsRemoved += (_, _) => UpdateTotals();
         itemsGrid.EditingControlShowing += ItemsGrid_EditingControlShowing;
         // Filling from a saved product happens only after the edit is committed, so partial typing
-        // never triggers a lookup.
-        itemsGrid.CellEndEdit += (_, e) => TryFillSavedProduct(e.RowIndex, e.ColumnIndex);
+        // never triggers a lookup; it is posted so a row typed into the new row is committed first.
+        itemsGrid.CellEndEdit += (_, e) => itemsGrid.BeginInvoke(new Action(() => TryFillSavedProduct(e.RowIndex, e.ColumnIndex)));
         Ui.StyleDataGrid(itemsGrid);
         itemsGrid.Columns.Add(new DataGridViewCheckBoxColumn { Name = "FtaQualified", HeaderText = "FTA Qualifies", Width = 85 });
         foreach (var (name, header) in new[] { ("ProductCode", "Product Code"), ("Description", "Description"), ("HSCode", "HS Code"), ("ScheduleB", "Schedule B / HTS"), ("CountryOfOrigin", "Origin"), ("Quantity", "Qty"), ("Unit", "Unit"), ("UnitPrice", "Unit Price"), ("GrossWeight", "Gross Wt"), ("NetWeight", "Net Wt"), ("PackageCount", "Pkgs"), ("PackageType", "Package Type"), ("MarksNumbers", "Marks / Numbers"), ("OriginCriterion", "Origin Criterion") }) itemsGrid.Columns.Add(name, header);

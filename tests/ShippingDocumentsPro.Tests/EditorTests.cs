@@ -86,10 +86,11 @@ public class EditorTests
         {
             editor.Show();
             var grid = All(editor).OfType<DataGridView>().First(g => g.Columns.Contains("ProductCode"));
-            grid.CurrentCell = grid.Rows[grid.Rows.Add()].Cells["ProductCode"];
+            grid.CurrentCell = grid.Rows[grid.NewRowIndex].Cells["ProductCode"];
             grid.BeginEdit(true);
             grid.EditingControl.Text = "p-1";
             grid.EndEdit();
+            Application.DoEvents();
             var company = All(editor).OfType<PartyEditorControl>().Last().Controls.Cast<Control>().SelectMany(All).OfType<TextBox>().First();
             company.Text = "saved buyer";
             company.Focus();
