@@ -188,9 +188,8 @@ public sealed class HowThisWorksForm : Form
             ForeColor = Color.FromArgb(18, 52, 82)
         };
 
-        // The body label has a fixed 74-pixel height and does not auto-size, so a step text longer
-        // than about four lines at this width is cut off; longer text needs a taller panel and
-        // label together.
+        // The body label is at least 74 pixels high; a step text longer than about four lines at
+        // this width makes the label and the panel taller together, below.
         Label body = new()
         {
             Text = text,
@@ -199,6 +198,8 @@ public sealed class HowThisWorksForm : Form
             Font = new Font("Segoe UI", 9.5F),
             ForeColor = Color.FromArgb(68, 82, 96)
         };
+        body.Height = Math.Max(body.Height, body.GetPreferredSize(new Size(body.Width, 0)).Height);
+        panel.Height = Math.Max(panel.Height, body.Bottom + 7);
 
         panel.Controls.Add(circle);
         panel.Controls.Add(heading);
@@ -207,8 +208,8 @@ public sealed class HowThisWorksForm : Form
     }
 
     /// <summary>
-    /// Adds a shaded note card with a heading and body text below the steps; the 145-pixel height
-    /// is fixed, so long text is clipped rather than making the card grow.
+    /// Adds a shaded note card with a heading and body text below the steps; the card is at least
+    /// 145 pixels high and grows with a longer text.
     /// </summary>
     private static void AddInfoBox(FlowLayoutPanel flow, string title, string text)
     {
@@ -237,10 +238,11 @@ public sealed class HowThisWorksForm : Form
             Font = new Font("Segoe UI", 9.5F),
             ForeColor = Color.FromArgb(67, 82, 97)
         };
+        panel.Height = Math.Max(panel.Height, panel.Padding.Vertical + heading.Height + body.GetPreferredSize(new Size(panel.Width - panel.Padding.Horizontal, 0)).Height);
 
         // Body is added before heading on purpose: WinForms docks later-added controls first, so
         // the Top-docked heading takes its 28 pixels and the Fill-docked body gets the rest of the
-        // 145-pixel panel; reversing the order puts the body text under the heading.
+        // panel; reversing the order puts the body text under the heading.
         panel.Controls.Add(body);
         panel.Controls.Add(heading);
         flow.Controls.Add(panel);

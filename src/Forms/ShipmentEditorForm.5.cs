@@ -12,7 +12,10 @@ public partial class ShipmentEditorForm : Form
     // follow when the width changes.
     p.Paint += (_, e) => { using var pen = new Pen(Color.FromArgb(214, 226, 238)); e.Graphics.DrawRectangle(pen, 0, 0, p.Width - 1, p.Height - 1); using var accent = new SolidBrush(Color.FromArgb(42, 114, 229)); e.Graphics.FillRectangle(accent, 0, 0, 6, p.Height); };
     p.Controls.Add(new Label { Text = title, AutoSize = true, Location = new Point(22, 16), Font = new Font("Segoe UI Semibold", 21, FontStyle.Bold), ForeColor = Color.FromArgb(20, 54, 84) });
-    p.Controls.Add(new Label { Text = description, AutoSize = false, Location = new Point(24, 58), Width = 980, Height = 58, Font = new Font("Segoe UI", 10.25f), ForeColor = Color.FromArgb(84, 100, 116) });
+    var descriptionLabel = new Label { Text = description, AutoSize = false, Location = new Point(24, 58), Width = 980, Height = 58, Font = new Font("Segoe UI", 10.25f), ForeColor = Color.FromArgb(84, 100, 116) };
+    p.Controls.Add(descriptionLabel);
+    // The description keeps its fixed width but never runs past a narrower card, now or after a resize.
+    p.Resize += (_, _) => descriptionLabel.Width = Math.Min(980, p.Width - 46);
     SizeFlowControl(p);
     return p;
   }
@@ -31,7 +34,9 @@ public partial class ShipmentEditorForm : Form
     var badgeFore = missing.Count == 0 ? Color.FromArgb(39, 98, 58) : DocumentStarted(doc.Key) ? Color.FromArgb(125, 88, 22) : Color.FromArgb(88, 102, 118);
     p.Controls.Add(new Label { Text = doc.Name, AutoSize = true, Location = new Point(22, 14), Font = new Font("Segoe UI Semibold", 20, FontStyle.Bold), ForeColor = Color.FromArgb(20, 54, 84) });
     p.Controls.Add(new Label { Text = status, AutoSize = true, Location = new Point(24, 54), Padding = new Padding(12, 6, 12, 6), BackColor = badgeBack, ForeColor = badgeFore, Font = new Font("Segoe UI Semibold", 9.25f, FontStyle.Bold) });
-    p.Controls.Add(new Label { Text = doc.Description + "  " + DocumentRequirements.UsageNote(doc.Key), AutoSize = false, Location = new Point(24, 92), Width = 960, Height = 40, Font = new Font("Segoe UI", 9.75f), ForeColor = Color.FromArgb(84, 100, 116) });
+    var descriptionLabel = new Label { Text = doc.Description + "  " + DocumentRequirements.UsageNote(doc.Key), AutoSize = false, Location = new Point(24, 92), Width = 960, Height = 40, Font = new Font("Segoe UI", 9.75f), ForeColor = Color.FromArgb(84, 100, 116) };
+    p.Controls.Add(descriptionLabel);
+    p.Resize += (_, _) => descriptionLabel.Width = Math.Min(960, p.Width - 46);
     SizeFlowControl(p);
     return p;
   }
@@ -65,6 +70,7 @@ public partial class ShipmentEditorForm : Form
     card.Controls.Add(subtitle);
     card.Controls.Add(lines);
     card.Controls.Add(edit);
+    card.Resize += (_, _) => lines.Width = Math.Min(860, card.Width - 40);
     SizeFlowControl(card);
     return card;
   }
@@ -225,6 +231,9 @@ public partial class ShipmentEditorForm : Form
     }
   }
 
+  // The sidebar's two fonts are made once and shared by every button, so a refresh makes no new fonts.
+  private static readonly Font NavCurrentFont = new("Segoe UI Semibold", 8.95f, FontStyle.Bold), NavFont = new("Segoe UI", 8.95f, FontStyle.Regular);
+
   private void UpdateSidebar()
   {
     foreach (var kvp in navButtons)
@@ -249,28 +258,28 @@ public partial class ShipmentEditorForm : Form
         button.BackColor = Color.FromArgb(232, 242, 255);
         button.ForeColor = Color.FromArgb(20, 54, 84);
         button.FlatAppearance.BorderColor = Color.FromArgb(110, 171, 244);
-        button.Font = new Font("Segoe UI Semibold", 8.95f, FontStyle.Bold);
+        button.Font = NavCurrentFont;
       }
       else if (isDocument && missing.Count == 0)
       {
         button.BackColor = Color.FromArgb(236, 248, 239);
         button.ForeColor = Color.FromArgb(39, 98, 58);
         button.FlatAppearance.BorderColor = Color.FromArgb(198, 223, 204);
-        button.Font = new Font("Segoe UI", 8.95f, FontStyle.Regular);
+        button.Font = NavFont;
       }
       else if (isDocument && active)
       {
         button.BackColor = Color.FromArgb(255, 247, 230);
         button.ForeColor = Color.FromArgb(125, 88, 22);
         button.FlatAppearance.BorderColor = Color.FromArgb(234, 214, 171);
-        button.Font = new Font("Segoe UI", 8.95f, FontStyle.Regular);
+        button.Font = NavFont;
       }
       else
       {
         button.BackColor = Color.White;
         button.ForeColor = Color.FromArgb(34, 72, 106);
         button.FlatAppearance.BorderColor = Color.FromArgb(221, 231, 240);
-        button.Font = new Font("Segoe UI", 8.95f, FontStyle.Regular);
+        button.Font = NavFont;
       }
     }
   }

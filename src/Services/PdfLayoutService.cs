@@ -643,7 +643,9 @@ public static class PdfLayoutService
     /// Backslashes are escaped first so the backslashes added for quotes are not doubled. Line
     /// breaks become spaces, because a quoted CSS string cannot contain a raw newline. "A\"B"
     /// becomes A\\\"B inside the content string.
+    /// '&lt;' becomes the CSS escape \3C, so a value holding &lt;/style&gt; cannot end the style
+    /// element.
     /// </summary>
     private static string Css(string value)
-        => (value ?? string.Empty).Replace("\\", "\\\\").Replace("\"", "\\\"").Replace("\r", " ").Replace("\n", " ");
+        => (value ?? string.Empty).Replace("\\", "\\\\").Replace("\"", "\\\"").Replace("\r", " ").Replace("\n", " ").Replace("<", "\\3C ");
 }

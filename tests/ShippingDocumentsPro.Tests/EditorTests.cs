@@ -106,13 +106,17 @@ public class EditorTests
     }
 
     [Fact]
-    public void AboutShowsTheEvaluationState()
+    public void HelpShowsEveryCardWholeAndAboutShowsTheEvaluationState()
     {
         TestData.FreshDataFolder();
         RegistrationStore.TryUseOutput(out _);
 
+        using var help = new HowThisWorksForm();
+        help.Show();
         using var about = new AboutForm();
 
+        Assert.All(All(All(help).OfType<FlowLayoutPanel>().Single()).OfType<Label>(),
+            l => Assert.True(l.GetPreferredSize(new Size(l.Width, 0)).Height <= l.Height, l.Text));
         Assert.Contains(All(about).OfType<Label>(), l => l.Text.Contains("Evaluation — 4 print/PDF uses remaining"));
     }
 }

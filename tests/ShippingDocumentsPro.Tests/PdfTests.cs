@@ -97,6 +97,7 @@ public class PdfTests
         var last = PdfLayoutService.BuildSingleDocumentHtml("<html><head></head><body>x</body></html>", "S-1", "Gamma", 7, navigation);
         var middle = PdfLayoutService.BuildSingleDocumentHtml("<html><body>x</body></html>", "S-1", "Beta", 1, navigation);
         var alone = PdfLayoutService.BuildSingleDocumentHtml("<html><body>x</body></html>", "", "Only");
+        var tagged = PdfLayoutService.BuildSingleDocumentHtml("<html><body>x</body></html>", "S-1</style><h1>X</h1>", "A</style>");
 
         Assert.Contains("Document 3 of 3", last);
         Assert.Contains("Previous: Beta", last);
@@ -104,5 +105,6 @@ public class PdfTests
         Assert.Contains("Previous: Alpha &nbsp;&bull;&nbsp; Next: Gamma", middle);
         Assert.Contains("Saved PDF", alone);
         Assert.Contains("Shipment (not assigned)", alone);
+        Assert.Single(Regex.Matches(tagged, "</style>").Cast<Match>());
     }
 }
