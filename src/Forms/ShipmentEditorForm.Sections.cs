@@ -77,13 +77,13 @@ public partial class ShipmentEditorForm : Form
 
   private Control FieldsGroup(string title, params (string Label, Control Input)[] fields)
   {
-    int headerHeight = 54;
+    int rowHeight = 54;
     // Multiline text boxes need more than the fixed per-row allowance. Each one adds at least 50
     // px, or its height minus 25 when taller; a 120 px box adds 95.
     var multilineExtra = fields.Sum(f => f.Input is TextBox t && t.Multiline ? Math.Max(50, t.Height - 25) : 0);
     // Card height is a fixed estimate, not measured from the layout: 84 for heading and padding
     // plus 54 per field plus the multiline extra. Three single-line fields give 84 + 162 = 246.
-    var card = new Panel { Height = 84 + fields.Length * headerHeight + multilineExtra, Tag = "page-width", Padding = new Padding(18), BackColor = Color.White };
+    var card = new Panel { Height = 84 + fields.Length * rowHeight + multilineExtra, Tag = "page-width", Padding = new Padding(18), BackColor = Color.White };
     card.Paint += (_, e) => { using var pen = new Pen(Color.FromArgb(214, 226, 238)); e.Graphics.DrawRectangle(pen, 0, 0, card.Width - 1, card.Height - 1); using var accent = new SolidBrush(Color.FromArgb(42, 114, 229)); e.Graphics.FillRectangle(accent, 0, 0, 6, card.Height); };
     var heading = new Label { Text = title, Dock = DockStyle.Top, Height = 30, Font = new Font("Segoe UI Semibold", 14, FontStyle.Bold), ForeColor = Color.FromArgb(20, 54, 84) };
     var body = new TableLayoutPanel { Dock = DockStyle.Fill, ColumnCount = 2, Padding = new Padding(0, 12, 0, 0) };
@@ -206,14 +206,15 @@ public partial class ShipmentEditorForm : Form
     return $"Shipment: {shipmentNo.Text}\r\nDate: {docDate.Value:d}\r\nShipper: {shipper}\r\nConsignee: {receiver}\r\nDestination: {destination.Text}\r\nProducts: {itemsGrid.Rows.Cast<DataGridViewRow>().Count(r => !r.IsNewRow)}\r\nPackages: {packages.Value:N0}     Gross weight: {gross.Value:N2} {weightUnit.Text}\r\nInvoice total: {currency.Text} {CurrentGridTotal():N2}";
   }
 
-  private void Move(int delta)
+  private void NavigateBy(int delta)
   {
-    // A key not in navigationOrder gives -1; treating it as index 0 makes Move(+1) land on the
-    // second page.
+    // A key not in navigationOrder gives -1; treating it as index 0 makes NavigateBy(+1) land on
+    // the second page.
     var index = navigationOrder.IndexOf(currentKey);
     if (index < 0) index = 0;
-    // Clamps rather than wraps: with 5 pages at index 4, Move(+1) stays on page 4, and at index 0,
-    // Move(-1) stays on page 0. An empty navigationOrder would make the clamp -1 and throw.
+    // Clamps rather than wraps: with 5 pages at index 4, NavigateBy(+1) stays on page 4, and at
+    // index 0, NavigateBy(-1) stays on page 0. An empty navigationOrder would make the clamp -1
+    // and throw.
     var next = Math.Max(0, Math.Min(navigationOrder.Count - 1, index + delta));
     RenderPage(navigationOrder[next]);
   }

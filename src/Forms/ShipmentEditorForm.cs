@@ -199,10 +199,10 @@ public partial class ShipmentEditorForm : Form
         toolbar.Controls.Add(welcomeButton);
         // Back and Forward step through navigationOrder by an offset of -1 or +1 from the current
         // page.
-        var backButton = Ui.Button("Back", (_, _) => Move(-1), 82);
+        var backButton = Ui.Button("Back", (_, _) => NavigateBy(-1), 82);
         StyleEditorButton(backButton, false);
         toolbar.Controls.Add(backButton);
-        var forwardButton = Ui.Button("Forward", (_, _) => Move(1), 88);
+        var forwardButton = Ui.Button("Forward", (_, _) => NavigateBy(1), 88);
         StyleEditorButton(forwardButton, false);
         toolbar.Controls.Add(forwardButton);
         // false is passed through to SaveNow unchanged; the closing and autosave paths do not go
