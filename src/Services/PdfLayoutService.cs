@@ -18,19 +18,19 @@ public static class PdfLayoutService
     /// document title, bottom-left shipment number, bottom-right "Page x of y", and a
     /// navigation band showing the document's position among its neighbours.
     /// </summary>
-    public static string BuildSingleDocumentHtml(string renderedHtml, string shipmentNumber, string documentName, int documentIndex = 0, IReadOnlyList<(string Name, string Anchor)>? navigation = null)
+    public static string BuildSingleDocumentHtml(string renderedHtml, string shipmentNumber, string documentName, int documentIndex = 0, IReadOnlyList<(string Key, string Name)>? navigation = null)
     {
         // A null navigation list is treated as empty. That gives total 1, and the band then shows
         // the "Saved PDF" note in place of a position.
-        var nav = navigation ?? Array.Empty<(string Name, string Anchor)>();
+        var nav = navigation ?? Array.Empty<(string Key, string Name)>();
         var total = Math.Max(1, nav.Count);
         // Clamps the index into 0..total-1. With 3 entries and documentIndex 5 the index is 2.
         // With no entries it is always 0.
         var index = Math.Max(0, Math.Min(documentIndex, total - 1));
-        // The neighbours' Anchor values are passed on and shown as plain encoded text in the band,
-        // not as links. They are empty at either end of the list or when there is only one entry.
-        var previous = nav.Count > 1 && index > 0 ? nav[index - 1].Anchor : string.Empty;
-        var next = nav.Count > 1 && index < nav.Count - 1 ? nav[index + 1].Anchor : string.Empty;
+        // The neighbours' names are passed on and shown as plain encoded text in the band, not as
+        // links. They are empty at either end of the list or when there is only one entry.
+        var previous = nav.Count > 1 && index > 0 ? nav[index - 1].Name : string.Empty;
+        var next = nav.Count > 1 && index < nav.Count - 1 ? nav[index + 1].Name : string.Empty;
         var navHtml = BuildSingleNavigation(index, total, previous, next);
         // Package styles are left out here. Only the page boxes, the band style and the table and
         // box break rules apply to a single document.
