@@ -192,7 +192,7 @@ public partial class ShipmentEditorForm : Form
         }
 
         // Persist immediately so the pre-filled data survives.
-        ShippingDocumentsPro.Services.JsonStore.SaveShipment(Shipment);
+        JsonStore.SaveShipment(Shipment);
 
         autosaveLabel.Text = "Test data loaded";
         Text = "Shipping Documents Pro - " + Shipment.DisplayName;

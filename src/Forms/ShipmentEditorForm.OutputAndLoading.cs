@@ -195,7 +195,7 @@ public partial class ShipmentEditorForm : Form
         // NumericUpDown throws when Value falls outside Minimum..Maximum, so stored numbers are
         // clamped rather than assigned directly. A value outside the range is shown at the nearest
         // bound.
-        packages.Value = Math.Max(packages.Minimum, Math.Min(packages.Maximum, s.TotalPackages));
+        packages.Value = Clamp(packages, s.TotalPackages);
         gross.Value = Clamp(gross, s.GrossWeight);
         net.Value = Clamp(net, s.NetWeight);
         weightUnit.Text = s.WeightUnit;

@@ -198,7 +198,6 @@ public partial class ShipmentEditorForm : Form
 
   private string BuildSummaryText()
   {
-    var shipment = Shipment;
     var shipper = exporter.GetParty().DisplayName;
     var receiver = consignee.GetParty().DisplayName;
     // The same shipment fields as the on-page snapshot, but with no placeholder: an empty party

@@ -1,5 +1,9 @@
+using System.Diagnostics;
+using System.Drawing.Drawing2D;
+using ShippingDocumentsPro.Models;
+using ShippingDocumentsPro.Services;
+
 namespace ShippingDocumentsPro.Forms;
-using System.Diagnostics; using System.Drawing.Drawing2D; using ShippingDocumentsPro.Models; using ShippingDocumentsPro.Services;
 
 public partial class ShipmentEditorForm : Form
 {

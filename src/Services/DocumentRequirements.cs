@@ -1,3 +1,5 @@
+using ShippingDocumentsPro.Models;
+
 namespace ShippingDocumentsPro.Services;
 
 /// <summary>
@@ -10,7 +12,7 @@ public static class DocumentRequirements
     /// Returns human-readable labels of missing fields for the document key; an unknown key yields
     /// an empty list, so it reads as complete.
     /// </summary>
-    public static List<string> MissingFields(ShippingDocumentsPro.Models.Shipment s, string key)
+    public static List<string> MissingFields(Shipment s, string key)
     {
         var missing = new List<string>();
         // Collects the label only when the condition is true, so each check reads as "missing if".
@@ -21,11 +23,11 @@ public static class DocumentRequirements
         bool Empty(string? v) => string.IsNullOrWhiteSpace(v);
         // A party counts as present if either the company name or the contact name is filled; only
         // both blank counts as missing.
-        bool NoParty(ShippingDocumentsPro.Models.Party p) => Empty(p.CompanyName) && Empty(p.ContactName);
+        bool NoParty(Party p) => Empty(p.CompanyName) && Empty(p.ContactName);
 
         // Unlike NoParty, any one blank among first address line, city or country makes the
         // address incomplete.
-        bool NoAddress(ShippingDocumentsPro.Models.Party p) => Empty(p.Address1) || Empty(p.City) || Empty(p.Country);
+        bool NoAddress(Party p) => Empty(p.Address1) || Empty(p.City) || Empty(p.Country);
 
         switch (key)
         {
